@@ -337,6 +337,13 @@ namespace DatabaseAccess
             return GetLightDist(file, settings);
         }
 
+        public byte[] GetLightDist(File file, int size)
+        {
+            var settings = new PolarLdcSettings { Size = size };
+
+            return GetLightDist(file, settings);
+        }
+
         public byte[] GetLightDist(File file, PolarLdcSettings settings)
         {
             // Load eulumdat file
