@@ -135,4 +135,14 @@ namespace Structure
             return _contents.TryGetValue(languageId, out content) ? content : null;
         }
     }
+    public static class Helper
+    {
+        /// <summary>
+        /// Writes the bytes to the path, replacing an existing file.
+        /// </summary>
+        public static void Bytes2File(byte[] bytes, string path)
+        {
+            System.IO.File.WriteAllBytes(path, bytes);
+        }
+    }
 }

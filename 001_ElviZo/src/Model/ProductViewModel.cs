@@ -474,6 +474,14 @@ namespace ElviZo.Model
         }
 
         /// <summary>
+        /// This method shows the light distribution curve of the current article in the picture area
+        /// </summary>
+        public void ShowLdc()
+        {
+            CurrentPicture = ProductLdc;
+        }
+
+        /// <summary>
         /// Writes the article's PDF into the temp folder and opens it with its associated program;
         /// if starting fails, a save dialog is offered instead. With no file nothing happens.
         /// </summary>
