@@ -136,6 +136,7 @@ namespace Dial.Data.OleDatabases
 
             return Query(sql, parameters.Select(parameter => parameter.Value).ToArray());
         }
+
         #region catalogue objects
 
         // The flags of the original readers choose its caches and whether file content is loaded;
