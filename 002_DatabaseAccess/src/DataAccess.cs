@@ -759,7 +759,25 @@ namespace DatabaseAccess
 
         public List<int> GetAccessoriesFromModification(int articleNodeId, int modificationNodeId)
         {
+            OpenConnection();
+
+            const string query = "SELECT DISTINCT AccessoryCombinations.AccessoryNodeId FROM ArticleAccessoryModifications " +
+                "INNER JOIN AccessoryCombinations ON ArticleAccessoryModifications.AccessoryCombinationId = AccessoryCombinations.ID " +
+                "WHERE (((ArticleAccessoryModifications.ArticleNodeId)=[article:]) AND ((ArticleAccessoryModifications.ModificationId)=[modification:]));";
+
+            var parameters = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>();
+            parameters.Add(new OleDatabaseCommandParameter("article", OleDbType.Integer, articleNodeId));
+            parameters.Add(new OleDatabaseCommandParameter("modification", OleDbType.Integer, modificationNodeId));
+            DataTable table = DBA.ExecuteDBQuery(query, parameters, false);
             var accessoryNodeIds = new List<int>();
+            if (table != null && table.Rows != null && table.Rows.Count > 0)
+            {
+                foreach (DataRow row in table.Rows)
+                {
+                    accessoryNodeIds.Add(Convert.ToInt32(row["AccessoryNodeId"]));
+                }
+            }
+            CloseConnection();
             return accessoryNodeIds;
         }
 

@@ -149,6 +149,9 @@ namespace DatabaseAccess.Tests
             Assert.Equal(0, _access.GetModificationId(202, 902, 2));
             Assert.Equal(new[] { 1, 2 }, _access.GetAccessoryCombiIds(201, 901).OrderBy(id => id));
             Assert.Equal(new[] { 901, 902 }, _access.GetAccessoriesInCombi(201, 2).OrderBy(id => id));
+            Assert.Equal(new[] { 901, 902 }, _access.GetAccessoriesFromModification(201, 52).OrderBy(id => id));
+            Assert.Equal(new[] { 901 }, _access.GetAccessoriesFromModification(201, 51));
+            Assert.Empty(_access.GetAccessoriesFromModification(202, 52));
 
             int modification;
             Assert.True(_access.IsAccessorySingle(201, 901, out modification));
