@@ -1,0 +1,29 @@
+// Stand-in for the outside catalogue updater that ElviZo starts. The maker's update server can't be
+// reached here, so it fetches nothing and notes that in the update errors log.
+
+using System;
+using System.IO;
+
+namespace CatalogueUpdater
+{
+    static class Program
+    {
+        /// <summary>
+        /// Reads the arguments by position as ElviZo writes them: 2 the catalogue database, 4 the
+        /// update information address, 11 the update errors log.
+        /// </summary>
+        static int Main(string[] args)
+        {
+            string database = args[2];
+            string updateInformation = args[4];
+            string logFile = args[11];
+
+            string folder = Path.GetDirectoryName(logFile);
+            if (!string.IsNullOrEmpty(folder))
+                Directory.CreateDirectory(folder);
+            File.AppendAllText(logFile, string.Format("No update server is reached here: {0} is not updated from {1}.{2}",
+                database, updateInformation, Environment.NewLine));
+            return 0;
+        }
+    }
+}
