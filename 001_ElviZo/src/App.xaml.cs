@@ -18,6 +18,12 @@ namespace ElviZo
 
             int lang = CultureInfo.CurrentUICulture.LCID;
             DataAccess access = DataAccess.GetInstance();
+            if ( !access.IsStExists( lang ) )
+            {
+                MessageBox.Show( string.Format( "The catalogue has no search table for LCID {0}.", lang ), "ElviZo" );
+                Shutdown();
+                return;
+            }
             access.ReadSearchTable( lang );
 
             Window window = new Window

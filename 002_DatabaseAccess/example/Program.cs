@@ -21,6 +21,11 @@ namespace DatabaseAccess.Example
             int lcid = int.Parse(args[1]);
             var access = new DataAccess();
             access.ReadDatabase(args[0]);
+            if (!access.IsStExists(lcid))
+            {
+                Console.Error.WriteLine("The catalogue has no search table for LCID {0}.", lcid);
+                return 1;
+            }
             access.ReadSearchTable(lcid);
 
             ArticleSchema productTypes = access.SearchTable.FindNextLevelElements(new SearchRow { ProductPart = ProductParts.Application, Category = SearchCategories.ProductNumber });
