@@ -192,11 +192,11 @@ namespace DatabaseAccess
         public int GetLdcId(int articleNodeId)
         {
             var result = 0;
-            // An unknown article node id returns 0.
+            // An unknown article node id, or an article without a light distribution, returns 0.
             if (Items.ContainsKey(articleNodeId))
             {
                 var article = Items[articleNodeId];
-                int ldcId = article.Where(x => x.ProductPart == ProductParts.Light).Where(x => x.Category == SearchCategories.LightDistributionClassification).FirstOrDefault().NodeID;
+                int ldcId = article.Where(x => x.ProductPart == ProductParts.Light).Where(x => x.Category == SearchCategories.LightDistributionClassification).Select(x => x.NodeID).FirstOrDefault();
                 result = ldcId;
             }
             return result;
@@ -274,7 +274,7 @@ namespace DatabaseAccess
                 // Besides part and category, the row must also carry the same ArticleNodeID as the
                 // key.
                 string resultText = article.Where(x => x.ProductPart == ProductParts.Text).Where(x => x.Category == SearchCategories.TextString)
-                                           .Where(x => x.ArticleNodeID == articleNodeId).FirstOrDefault().GetStringValue();
+                                           .Where(x => x.ArticleNodeID == articleNodeId).Select(x => x.GetStringValue()).DefaultIfEmpty(string.Empty).First();
                 result = resultText;
 
             }

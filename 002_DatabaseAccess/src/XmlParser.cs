@@ -1,5 +1,6 @@
 using System.Xml;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace DatabaseAccess
@@ -46,15 +47,14 @@ namespace DatabaseAccess
             string val;
             foreach (XmlNode child in node.ChildNodes)
             {
-                // Every field element must have a text child. An empty element has no FirstChild
-                // and fails here.
-                val = child.FirstChild.Value;
+                // An empty field element reads as an empty string.
+                val = child.InnerText;
                 switch (child.Name)
                 {
                     case @"ArticleNodeId":
                         int articleNode;
                         // Unparseable numbers become 0 instead of raising an error. The double
-                        // below is parsed with the current culture.
+                        // below is written with a decimal point, whatever the current culture.
                         int.TryParse(val, out articleNode);
                         row.ArticleNodeID = articleNode;
                         break;
@@ -74,7 +74,7 @@ namespace DatabaseAccess
                         break;
                     case @"NumericValue":
                         double numeric;
-                        double.TryParse(val, out numeric);
+                        double.TryParse(val, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out numeric);
                         row.Numeric = numeric;
                         row.Type = SearchTableWorks.CategoryType.Numeric;
                         break;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using SearchTableWorks;
@@ -30,6 +31,8 @@ namespace DatabaseAccess.Tests
                 Row(101, "Light", "FacetsProductData", "Value", "Power: 10 W", 0) +
                 Row(101, "FreeFormat", "TextString", "NumericValue", 25, 0) +
                 Family(102, "10-Downlights", 1, "Alpha", 11, "Alpha 2") +
+                Row(102, "Text", "TextString", "Value", "", 0) +
+                Row(102, "FreeFormat", "TextString", "NumericValue", "2.5", 0) +
                 Family(103, "20-Spots", 2, "Beta", 12, "Beta 1"));
             _access = _catalogue.Open();
         }
@@ -96,7 +99,17 @@ namespace DatabaseAccess.Tests
         [Fact]
         public void ReadSearchTableKeysTypedRowsByArticleAndRemovesTheXml()
         {
-            _access.ReadSearchTable(1031);
+            // The file's numbers have a decimal point, whatever the culture that reads them.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                _access.ReadSearchTable(1031);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             Assert.Equal(3, _access.SearchTable.Count);
             ArticleSchema article = _access.SearchTable[101];
@@ -113,6 +126,8 @@ namespace DatabaseAccess.Tests
             Assert.Equal(CategoryType.Numeric, numeric.Type);
             Assert.Equal(25, numeric.Numeric);
             Assert.Equal(1, article.Single(row => row.ProductPart == ProductParts.Application).ParentID);
+            Assert.Equal(2.5, _access.SearchTable[102].Single(row => row.Type == CategoryType.Numeric).Numeric);
+            Assert.Equal(string.Empty, _access.SearchTable[102].Single(row => row.ProductPart == ProductParts.Text).Value);
 
             Assert.False(File.Exists(Path.Combine(_catalogue.Folder, "SearchTable(1031).xml")));
             Assert.True(File.Exists(Path.Combine(_catalogue.Folder, "SearchTable(1031).zip")));
@@ -167,6 +182,7 @@ namespace DatabaseAccess.Tests
 
             Assert.Equal(501, table.GetLdcId(101));
             Assert.Equal(0, table.GetLdcId(999));
+            Assert.Equal(0, table.GetLdcId(102));
             Assert.Equal("Power: 10 W", table.GetDescriptionText(101));
             Assert.Equal(string.Empty, table.GetDescriptionText(102));
             Assert.Equal(601, table.GetAdditionalPdf(101));
@@ -178,6 +194,7 @@ namespace DatabaseAccess.Tests
             Assert.Equal(0, table.GetAdditionalPicture(102));
             Assert.Equal("LED 10 W", table.GetLampInfo(101));
             Assert.Equal(string.Empty, table.GetLampInfo(999));
+            Assert.Equal(string.Empty, table.GetLampInfo(103));
         }
     }
 }

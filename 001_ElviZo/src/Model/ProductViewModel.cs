@@ -413,7 +413,8 @@ namespace ElviZo.Model
             FormattedProductText = this.FormatDescriptionText( descriptionText );
 
             // get the corresponding product ldc
-            ProductLdc = ( ImageSource ) imgConverter.ConvertFrom( dataAccess.GetLightDist( ldcId, 138 ) );
+            // An article without a light distribution (id 0) shows none.
+            ProductLdc = ldcId > 0 ? ( ImageSource ) imgConverter.ConvertFrom( dataAccess.GetLightDist( ldcId, 138 ) ) : null;
 
             #region (product pictures)
             // Cleared first so an article without a picture doesn't keep the previous article's
