@@ -9,14 +9,14 @@ namespace CatalogueUpdater
     static class Program
     {
         /// <summary>
-        /// Reads the arguments by position as ElviZo writes them: 2 the catalogue database, 4 the
-        /// update information address, 11 the update errors log.
+        /// Reads the arguments by position as ElviZo writes them: 3 the catalogue database, 5 the
+        /// update information address, 12 the update errors log.
         /// </summary>
         static int Main(string[] args)
         {
-            string database = args[2];
-            string updateInformation = args[4];
-            string logFile = args[11];
+            string database = args[3];
+            string updateInformation = args[5];
+            string logFile = args[12];
 
             string folder = Path.GetDirectoryName(logFile);
             if (!string.IsNullOrEmpty(folder))

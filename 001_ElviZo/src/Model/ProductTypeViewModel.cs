@@ -159,9 +159,9 @@ namespace ElviZo.Model
                 Assembly.GetExecutingAssembly().Location
                 );
 
-            // The language id appears twice inside one quoted argument: LangId 7 gives "7 7".
+            // The language id, given twice as two arguments.
             strCmd.AppendFormat(
-                "\"{0} {1}\" ",
+                "\"{0}\" \"{1}\" ",
                 this.LangId,
                 this.LangId
                 );

@@ -537,7 +537,8 @@ namespace ElviZo.Model
                     psi.FileName = tmpPath;
                     // In .NET Framework UseShellExecute defaults to true, so starting a document
                     // path opens it with the program registered for its extension.
-                    new Process { StartInfo = psi }.Start();
+                    using ( Process process = new Process { StartInfo = psi } )
+                        process.Start();
                 }
                 catch ( Exception )
                 {
@@ -668,6 +669,9 @@ namespace ElviZo.Model
                 DialuxRunning = true;
             else
                 DialuxRunning = false;
+
+            foreach ( Process process in processes )
+                process.Dispose();
         }
 
         /// <summary>
