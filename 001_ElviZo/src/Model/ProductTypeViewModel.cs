@@ -41,7 +41,7 @@ namespace ElviZo.Model
         protected int LangId;
 
         protected abstract List<Data.ProductType> GetContent( SearchRow searchRow );
-        protected abstract void DoSomething( string value );
+        protected abstract void OpenNextPage( string value );
         protected abstract void Back();
 
         #region ------------- constructor -----------------

@@ -47,7 +47,7 @@ namespace ElviZo.Model
                 if ( group.Picture1 != null )
                 {
                     ImageSource img = ( ImageSource ) imgConverter.ConvertFrom( group.Picture1.BinaryContent );
-                    productTypes.Add( new Data.ProductType( value, img, new RelayCommand( param => this.DoSomething( value ) ) ) );
+                    productTypes.Add( new Data.ProductType( value, img, new RelayCommand( param => this.OpenNextPage( value ) ) ) );
                 }
             }
 
@@ -57,7 +57,7 @@ namespace ElviZo.Model
         /// <summary>
         /// This method opens a new page: ProductTypeView of level 2
         /// </summary>
-        protected override void DoSomething( string value )
+        protected override void OpenNextPage( string value )
         {
             this.ViewModel.ProductTypeViewLevel2 = new ProductTypeViewModelLevel2( this.DataAccess, this.ViewModel, value, LangId );
             this.ViewModel.CurrentView = this.ViewModel.ProductTypeViewLevel2;

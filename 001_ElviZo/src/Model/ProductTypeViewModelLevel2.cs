@@ -72,7 +72,7 @@ namespace ElviZo.Model
                     img = ( ImageSource ) imgConverter.ConvertFrom( _group.Picture1.BinaryContent );
                     // name is declared inside the loop, so each command captures its own family
                     // name.
-                    productType = new Data.ProductType( name, img, new RelayCommand( param => this.DoSomething( name ) ) );
+                    productType = new Data.ProductType( name, img, new RelayCommand( param => this.OpenNextPage( name ) ) );
                     productTypes.Add( productType );
                 }
             }
@@ -85,7 +85,7 @@ namespace ElviZo.Model
         /// This method opens a new page: ProductView
         /// </summary>
         /// <param name="value"></param>
-        protected override void DoSomething( string value )
+        protected override void OpenNextPage( string value )
         {            
             // A new ProductViewModel is built on each click, each starting its own DIALux polling
             // timer.
