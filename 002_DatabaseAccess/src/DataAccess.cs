@@ -704,7 +704,7 @@ namespace DatabaseAccess
             return accessoryIds;
         }
 
-        public List<int> GetAccessesoryModificationIds(int articleNodeId, int accessoryNodeId)
+        public List<int> GetAccessoryModificationIds(int articleNodeId, int accessoryNodeId)
         {
             OpenConnection();
 

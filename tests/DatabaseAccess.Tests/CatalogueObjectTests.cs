@@ -143,8 +143,8 @@ namespace DatabaseAccess.Tests
             AddAccessories();
 
             Assert.Equal(new[] { 901, 902 }, _access.GetAccessoriesFromArticle(201).OrderBy(id => id));
-            Assert.Equal(new[] { 51, 52 }, _access.GetAccessesoryModificationIds(201, 901).OrderBy(id => id));
-            Assert.Empty(_access.GetAccessesoryModificationIds(202, 901));
+            Assert.Equal(new[] { 51, 52 }, _access.GetAccessoryModificationIds(201, 901).OrderBy(id => id));
+            Assert.Empty(_access.GetAccessoryModificationIds(202, 901));
             Assert.Equal(52, _access.GetModificationId(201, 901, 2));
             Assert.Equal(0, _access.GetModificationId(202, 902, 2));
             Assert.Equal(new[] { 1, 2 }, _access.GetAccessoryCombiIds(201, 901).OrderBy(id => id));
