@@ -89,11 +89,11 @@ namespace ElviZo.Localization
         /// <summary>
         ///   Looks up a localized string similar to DIALux.
         /// </summary>
-        internal static string DialuxBotton
+        internal static string DialuxButton
         {
             get
             {
-                return ResourceManager.GetString( "DialuxBotton", resourceCulture );
+                return ResourceManager.GetString( "DialuxButton", resourceCulture );
             }
         }
 

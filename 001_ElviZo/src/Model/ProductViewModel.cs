@@ -98,7 +98,7 @@ namespace ElviZo.Model
             _filteredSearchTable = searchTable;
 
             // labels and button texts
-            _dialuxButton = ElviZo.Localization.CatalogueResource.DialuxBotton;
+            _dialuxButton = ElviZo.Localization.CatalogueResource.DialuxButton;
             _datasheetButton = CatalogueResource.DatasheetButton;
             _sketchButton = CatalogueResource.SketchButton;
             _backButton = CatalogueResource.BackButton;
