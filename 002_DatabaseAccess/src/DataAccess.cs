@@ -249,8 +249,7 @@ namespace DatabaseAccess
         public Article GetArticle(int id, int langId)
         {
             // No connection is opened here. The accessor's file cache is used instead.
-            Article article = DBA.GetLuminaireUsingFileCache(id, langId);
-            return article;
+            return DBA.GetLuminaireUsingFileCache(id, langId);
         }
 
         public Group GetGroup(int id, int lang)

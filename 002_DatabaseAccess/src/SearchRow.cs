@@ -61,7 +61,7 @@ namespace DatabaseAccess
         public int CompareTo(object obj)
         {
             SearchRow row = obj as SearchRow;
-            if (row == null || !(obj is SearchRow)) return -1;
+            if (row == null) return -1;
             if (ProductPart != row.ProductPart) return 1;
             if (Category != row.Category) return 1;
             if (Type != row.Type) return 1;

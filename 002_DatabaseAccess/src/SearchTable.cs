@@ -196,8 +196,7 @@ namespace DatabaseAccess
             if (Items.ContainsKey(articleNodeId))
             {
                 var article = Items[articleNodeId];
-                int ldcId = article.Where(x => x.ProductPart == ProductParts.Light).Where(x => x.Category == SearchCategories.LightDistributionClassification).Select(x => x.NodeID).FirstOrDefault();
-                result = ldcId;
+                result = article.Where(x => x.ProductPart == ProductParts.Light).Where(x => x.Category == SearchCategories.LightDistributionClassification).Select(x => x.NodeID).FirstOrDefault();
             }
             return result;
         }
@@ -273,9 +272,8 @@ namespace DatabaseAccess
                 var article = Items[articleNodeId];
                 // Besides part and category, the row must also carry the same ArticleNodeID as the
                 // key.
-                string resultText = article.Where(x => x.ProductPart == ProductParts.Text).Where(x => x.Category == SearchCategories.TextString)
-                                           .Where(x => x.ArticleNodeID == articleNodeId).Select(x => x.GetStringValue()).DefaultIfEmpty(string.Empty).First();
-                result = resultText;
+                result = article.Where(x => x.ProductPart == ProductParts.Text).Where(x => x.Category == SearchCategories.TextString)
+                                .Where(x => x.ArticleNodeID == articleNodeId).Select(x => x.GetStringValue()).DefaultIfEmpty(string.Empty).First();
 
             }
             return result;
