@@ -55,25 +55,23 @@ namespace ElviZo.Model
             ArticleSchema articles = this.DataAccess.SearchTable.FindFamilies( searchRow );
             List<Data.ProductType> productTypes = new List<Data.ProductType>();
 
-            Group _group;
+            Group group;
             ImageSourceConverter imgConverter;
             ImageSource img;
-            Data.ProductType productType;
 
             foreach ( SearchRow articleRow in articles )
             {
                 string name = articleRow.Value;
                 imgConverter = new ImageSourceConverter();
-                _group = this.DataAccess.GetGroup( articleRow.ParentID, LangId );
+                group = this.DataAccess.GetGroup( articleRow.ParentID, LangId );
 
                 // Families whose group has no first picture are left out of the page.
-                if ( _group.Picture1 != null )
+                if ( group.Picture1 != null )
                 {
-                    img = ( ImageSource ) imgConverter.ConvertFrom( _group.Picture1.BinaryContent );
+                    img = ( ImageSource ) imgConverter.ConvertFrom( group.Picture1.BinaryContent );
                     // name is declared inside the loop, so each command captures its own family
                     // name.
-                    productType = new Data.ProductType( name, img, new RelayCommand( param => this.OpenNextPage( name ) ) );
-                    productTypes.Add( productType );
+                    productTypes.Add( new Data.ProductType( name, img, new RelayCommand( param => this.OpenNextPage( name ) ) ) );
                 }
             }
 

@@ -713,10 +713,10 @@ namespace ElviZo.Model
                 _ldtTempPath = _photometricFolderBrowser.FolderPath;
 
                 // Only the article currently shown is exported.
-                List<int> _selectedNodes = new List<int>();
-                _selectedNodes.Add( _currentArticle );
+                List<int> selectedNodes = new List<int>();
+                selectedNodes.Add( _currentArticle );
 
-                res = _photometryExporter.ExportPhotometries( _selectedNodes, 0, 
+                res = _photometryExporter.ExportPhotometries( selectedNodes, 0, 
                     _photometricFolderBrowser.FolderPath, _strManufName, 
                     _photometricFolderBrowser.PhotometryType, _photometricFolderBrowser.RotateBy90 );
             }

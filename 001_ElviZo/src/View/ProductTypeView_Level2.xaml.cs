@@ -5,7 +5,7 @@ using ElviZo.Data;
 namespace ElviZo.View
 {
     /// <summary>
-    /// Interaction logic for ProductTypeView.xaml
+    /// Interaction logic for ProductTypeView_Level2.xaml
     /// </summary>
     public partial class ProductTypeViewLevel2 : UserControl
     {
